@@ -1,11 +1,9 @@
 using HarmonyLib;
 using NodeCanvas.DialogueTrees;
-using NodeCanvas.Tasks.Actions;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine.UI;
-using static Parse;
 
 namespace TravelNetwork
 {

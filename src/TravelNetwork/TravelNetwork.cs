@@ -3,13 +3,10 @@
 using BepInEx;
 using BepInEx.Logging;
 using HarmonyLib;
-using Localizers;
 using NodeCanvas.DialogueTrees;
 using NodeCanvas.Framework;
-using NodeCanvas.Tasks.Actions;
 using SideLoader;
 using static AreaManager;
-using static NodeCanvas.Tasks.Actions.DebugLogText;
 
 #endregion
 
