@@ -98,7 +98,7 @@ namespace TravelNetwork
                     // Below lines relate to the areas have different merchants for each location visited, but the caravan merchant remains the same
                     MerchantFastTravel.DestinationData destinationData;
                     MerchantFastTravel.Destinations.TryGetValue(currentArea.SceneName, out destinationData);
-                    if (destinationData == null || EnvironmentConditions.GameTimeF - destinationData.LastRefreshTime >= 72f  || _forceRefresh)
+                    if (destinationData == null || EnvironmentConditions.GameTimeF - destinationData.LastRefreshTime >= 72f  || _forceRefresh || !__instance.m_travelToRegion.Contains(destinationData.DestinationID))
                     {
                         int num2 = -1;
                         if (__instance.m_travelToRegion.Count > 1)

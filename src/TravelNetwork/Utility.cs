@@ -71,7 +71,7 @@ namespace TravelNetwork
             {
                 return -1;
             }
-            int index = seed % connections.Count;
+            int index = Math.Abs(seed % connections.Count);
             return connections[index];
         }
 

@@ -148,6 +148,7 @@ public class TravelNetworkTests : IDisposable
 
         Assert.Equal(300, Helpers.PickTravelConnection(new List<int> { 100, 200, 300 }, 5));
         Assert.Equal(-1, Helpers.PickTravelConnection(new List<int>(), 5));
+        Assert.Equal(300, Helpers.PickTravelConnection(new List<int> { 100, 200, 300 }, -5));
     }
 
     [Fact]
@@ -193,6 +194,10 @@ public class TravelNetworkTests : IDisposable
         EnvironmentConditions.GameTime = 191;
         Refresh(400);
         Assert.Equal(191f, MerchantFastTravel.Destinations["Scene400"].LastRefreshTime);
+        // within 72 hours the rotation moves on (day 10), so the kept destination gives way to the new one
+        EnvironmentConditions.GameTime = 216;
+        TravelData rotated = Refresh(400).Single();
+        Assert.Equal((AreaManager.AreaEnum)Manager.travelLocation, rotated.Destination);
 
         TravelData gameRoute = new TravelData { From = (AreaManager.AreaEnum)400, Destination = (AreaManager.AreaEnum)Manager.travelLocation, SilverCost = 150 };
         AreaManager.Instance.MerchantTravelData.Add(gameRoute);
