@@ -19,7 +19,7 @@ namespace TravelNetwork
             {
                 TravelNetworkPlugin.Instance.manager.UpdateWorldStateData();
 
-                int num = -1;
+                int destinationID = -1;
 
                 ___tmpCurrentTravelData.Clear();
 
@@ -100,14 +100,14 @@ namespace TravelNetwork
                     MerchantFastTravel.Destinations.TryGetValue(currentArea.SceneName, out destinationData);
                     if (destinationData == null || EnvironmentConditions.GameTimeF - destinationData.LastRefreshTime >= 72f  || _forceRefresh || !__instance.m_travelToRegion.Contains(destinationData.DestinationID))
                     {
-                        int num2 = -1;
+                        int destinationIndex = -1;
                         if (__instance.m_travelToRegion.Count > 1)
                         {
-                            num2 = UnityEngine.Random.Range(0, __instance.m_travelToRegion.Count);
+                            destinationIndex = UnityEngine.Random.Range(0, __instance.m_travelToRegion.Count);
                         }
                         else if (__instance.m_travelToRegion.Count == 1)
                         {
-                            num2 = 0;
+                            destinationIndex = 0;
                         }
                         if (destinationData == null)
                         {
@@ -115,16 +115,16 @@ namespace TravelNetwork
                             MerchantFastTravel.Destinations.Add(currentArea.SceneName, destinationData);
                         }
                         destinationData.LastRefreshTime = EnvironmentConditions.GameTimeF;
-                        destinationData.DestinationID = ((num2 != -1) ? __instance.m_travelToRegion[num2] : num2);
-                        num = destinationData.DestinationID;
+                        destinationData.DestinationID = ((destinationIndex != -1) ? __instance.m_travelToRegion[destinationIndex] : destinationIndex);
+                        destinationID = destinationData.DestinationID;
                     } 
                     else if (__instance.m_travelToRegion.Contains(destinationData.DestinationID))
                     {
-                        num = destinationData.DestinationID;
+                        destinationID = destinationData.DestinationID;
                     }
-                    if (num != -1)
+                    if (destinationID != -1)
                     {
-                        TravelData travelData = AreaManager.Instance.GetMerchantTravelData(MerchantFastTravel.m_currentAreaAssociatedCity, (AreaManager.AreaEnum)num);
+                        TravelData travelData = AreaManager.Instance.GetMerchantTravelData(MerchantFastTravel.m_currentAreaAssociatedCity, (AreaManager.AreaEnum)destinationID);
                         if (travelData == null)
                         {
                             travelData = new TravelData();
