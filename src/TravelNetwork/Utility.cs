@@ -13,8 +13,8 @@ namespace TravelNetwork
         public static int GetCurrentDayNumber()
         {
             float totalTime = (float)EnvironmentConditions.GameTime;
-            int itemOffset = Mathf.FloorToInt(totalTime / 24f) + 1;
-            return itemOffset;
+            int dayNumber = Mathf.FloorToInt(totalTime / 24f) + 1;
+            return dayNumber;
         }
 
         public static int GetCurrentMapID()
@@ -227,14 +227,14 @@ namespace TravelNetwork
         {
             if (graph != null)
             {
-                var tmp = graph._nodes[subtreeNodeID];
-                if (tmp is null)
+                var node = graph._nodes[subtreeNodeID];
+                if (node is null)
                 {
                     TravelNetworkPlugin.Log.LogError("Subtree node not found or is not a SubDialogueTree.");
                     return null;
                 }
 
-                var subtreeNode = tmp as SubDialogueTree;
+                var subtreeNode = node as SubDialogueTree;
 
                 if (subtreeNode is null)
                 {
