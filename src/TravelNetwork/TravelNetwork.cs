@@ -105,7 +105,7 @@ namespace TravelNetwork
 
 
             // gets the stem val and makes the dialogue statement 
-            string statement = stemVal + "";
+            string statement = stemVal;
 
             
             if (!found)
